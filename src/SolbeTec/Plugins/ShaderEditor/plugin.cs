@@ -117,6 +117,7 @@ namespace SolbeTec.Plugins.ShaderEditor
         {
           Command.execute("open_script_editor", _ide.Params);
         }
+        PluginManager.ResourceEditorManager.DeactivateModule(GetType(), this);
         return;
       }
 

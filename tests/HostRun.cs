@@ -7,6 +7,7 @@ using SolbeTec.GUI;
 using SolbeTec.Plugins;
 using SolbeTec.Plugins.ShaderEditor;
 using SolbeTec.Resources;
+using SolbeTec.Utils;
 using Xunit;
 
 // The host's state is static, as in the IDE, so the tests run one at a time.
@@ -21,7 +22,6 @@ public abstract class HostRun : IDisposable
   protected HostRun ()
   {
     ProjectInfo.Project = new GMProject (Directory.CreateTempSubdirectory ("shader-editor").FullName);
-    Command.Executed.Clear ();
   }
 
   protected WindowManager Windows { get; } = new WindowManager ();
@@ -45,6 +45,9 @@ public abstract class HostRun : IDisposable
   {
     IDE.IsCodeEditor2Enabled = false;
     ProjectInfo.Importing = false;
+    Command.Executed.Clear ();
+    PluginManager.ResourceEditorManager.Deactivated.Clear ();
+    SourceControlAction.Committed.Clear ();
     Directory.Delete (ProjectInfo.Project.Folder, true);
   }
 }

@@ -82,7 +82,7 @@ namespace SolbeTec.Utils
   {
     public static bool IsDocumentInMemory (string _file)
     {
-      return m_documents.ContainsKey (MacroExpansion.Expand (_file));
+      return TryGet (_file, out Document _);
     }
 
     public static void UpdateDocument (string _file, string _text)

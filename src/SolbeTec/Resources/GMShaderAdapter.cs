@@ -39,7 +39,7 @@ namespace SolbeTec.Resources
           (_error, _message, _data) =>
           {
           }
-        );
+        ).wait();
       }
       Plugins.Command.execute ("ce_refresh_document", vertexFile);
 

@@ -23,28 +23,10 @@ namespace SolbeTec.Resources
 
       GMShader self = Resource as GMShader;
 
-      string vertexFile = MacroExpansion.Collapse ("project_dir", self.GetFullFragmentPath ());
+      string fragmentFile = MacroExpansion.Collapse ("project_dir", self.GetFullFragmentPath ());
 
       // Only documents already loaded in memory are re-read from disk; the refresh command below
       // is issued whether or not the document is loaded.
-      if (DocumentHelper.IsDocumentInMemory (vertexFile))
-      {
-				FileSystem.ReadText
-        (
-          vertexFile,
-          (_text, _userdata) =>
-          {
-            DocumentHelper.UpdateDocument (vertexFile, (string)_text);
-          },
-          (_error, _message, _data) =>
-          {
-          }
-        ).wait();
-      }
-      Plugins.Command.execute ("ce_refresh_document", vertexFile);
-
-      string fragmentFile = MacroExpansion.Collapse ("project_dir", self.GetFullVertexPath ());
-
       if (DocumentHelper.IsDocumentInMemory (fragmentFile))
       {
 				FileSystem.ReadText
@@ -57,9 +39,27 @@ namespace SolbeTec.Resources
           (_error, _message, _data) =>
           {
           }
-				).wait();
+        ).wait();
       }
       Plugins.Command.execute ("ce_refresh_document", fragmentFile);
+
+      string vertexFile = MacroExpansion.Collapse ("project_dir", self.GetFullVertexPath ());
+
+      if (DocumentHelper.IsDocumentInMemory (vertexFile))
+      {
+				FileSystem.ReadText
+        (
+          vertexFile,
+          (_text, _userdata) =>
+          {
+            DocumentHelper.UpdateDocument (vertexFile, (string)_text);
+          },
+          (_error, _message, _data) =>
+          {
+          }
+				).wait();
+      }
+      Plugins.Command.execute ("ce_refresh_document", vertexFile);
     }
     public override IEnumerable<IExecutableCommand> GetSaveCommands ()
     {
